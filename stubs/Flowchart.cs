@@ -76,7 +76,7 @@ namespace Flowchart
             activity.MyCanvas = new Canvas { DataPack = this.Robot };
             activity.Lines = new[]
             {
-                new Line { From = activity, To = new ActivityBase { Hint = "true" } },
+                new Line { From = activity, To = new ActivityBase { Hint = "true" }, ConnectMode = Line.ConnectModes.Truely },
                 new Line { From = activity, To = new ActivityBase { Hint = "false" }, ConnectMode = Line.ConnectModes.Falsely }
             };
         }
