@@ -40,7 +40,7 @@ namespace ComparePIO
         {
             this.Checked = true;
             Thread.Sleep(200);
-            var nextActivity = this as ActivityBase;
+            ActivityBase nextActivity = this;
             var comport = (this.MyCanvas.DataPack as KondoRobot.Rcb4.Rcb4).ComPort;
             if (ProgramCode.Count == 4)
             {
