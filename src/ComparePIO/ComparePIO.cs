@@ -58,7 +58,7 @@ namespace ComparePIO
                     code3.Count == 9 && code3[1] == 7 &&
                     code4.Count == 7 && code4[1] == 11)
                 {
-                    var obj = ByteConverter.ByteArrayToInt16(code2[6, 2]);
+                    var mask = ByteConverter.ByteArrayToInt16(code2[6, 2]);
                     var val = ByteConverter.ByteArrayToInt16(code3[6, 2]);
 
                     byte[] feedBack = new byte[5];
@@ -66,7 +66,7 @@ namespace ComparePIO
                     daten.Bytes = KondoRobot.Rcb4.Command.Move(KondoRobot.Rcb4.Command.DeviceTypes.Flash, KondoRobot.Rcb4.Command.DeviceTypes.Ram, 58, 0, 0x00, 0x00, 2);
                     if (KondoRobot.Rcb4.Command.Synchronize(comport, daten.Bytes, ref feedBack))
                     {
-                        if (((ByteConverter.ByteArrayToInt16(new byte[] { feedBack[2], feedBack[3] }) & obj) - val) == 0)
+                        if (((ByteConverter.ByteArrayToInt16(new byte[] { feedBack[2], feedBack[3] }) & mask) - val) == 0)
                         {
                             foreach (var line in this.Lines)
                             {
